@@ -36,7 +36,7 @@ namespace BHO_HelloWorld
             base.Commit(savedState);
 
             // Get the path to regasm.exe.
-            string path = string.Concat(RuntimeEnvironment.
+            string path = System.IO.Path.Combine(RuntimeEnvironment.
                 GetRuntimeDirectory(), "regasm.exe");
 
             // Get the path to the bundled assembly (our plug-in).
@@ -99,7 +99,7 @@ namespace BHO_HelloWorld
             base.Uninstall(savedState);
 
             // Get the path to regasm.exe.
-            string path = string.Concat(RuntimeEnvironment.
+            string path = System.IO.Path.Combine(RuntimeEnvironment.
                 GetRuntimeDirectory(), "regasm.exe");
             // Get the path to the bundled assembly (our plug-in).
             string assemblyPath = this.GetType().Assembly.Location;  
