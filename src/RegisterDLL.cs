@@ -104,8 +104,9 @@ namespace BHO_HelloWorld
             // Get the path to the bundled assembly (our plug-in).
             string assemblyPath = this.GetType().Assembly.Location;  
 
-            // /u undoes the Commit registration and needs the same assembly path.
-            Process.Start(path, "/codebase /u \"" + assemblyPath + "\" ");
+            // /u undoes the Commit registration and needs the same assembly path; wait for it, as
+            // the library may be removed once Uninstall returns.
+            Process.Start(path, "/codebase /u \"" + assemblyPath + "\" ").WaitForExit();
         }
     } 
 }
