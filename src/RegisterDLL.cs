@@ -88,8 +88,7 @@ namespace BHO_HelloWorld
             // back exactly.
             byte[] toEncodeAsBytes = System.Text.Encoding.ASCII.GetBytes(toEncode);
             // Each 3 bytes become 4 characters, so a 19-character time gives 28 characters.
-            string returnValue = System.Convert.ToBase64String(toEncodeAsBytes);
-            return returnValue;
+            return System.Convert.ToBase64String(toEncodeAsBytes);
         }
 
         // Override the 'Uninstall' method.
